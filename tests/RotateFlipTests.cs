@@ -1,0 +1,54 @@
+using System;
+using System.Drawing;
+using System.IO;
+using Xunit;
+
+namespace rotateImage.Tests
+{
+    public class RotateFlipTests
+    {
+        // A copy of photo.jpg (60x40, EXIF Orientation 6) in a folder of its own.
+        static string CopyOfPhoto()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Directory.CreateDirectory(dir);
+            string path = Path.Combine(dir, "photo.jpg");
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "photo.jpg"), path);
+            return path;
+        }
+
+        [Fact]
+        public void TurnCodeRewritesThePhotoInPlace()
+        {
+            string path = CopyOfPhoto();
+            byte[] before = File.ReadAllBytes(path);
+
+            Form1.RotateFlip(path, "6");
+
+            Assert.NotEqual(before, File.ReadAllBytes(path));
+            using (Image img = Image.FromFile(path))
+                Assert.True(img.Width > 0);
+            Assert.False(File.Exists(Path.ChangeExtension(path, ".tmp.jpg")));
+        }
+
+        [Fact]
+        public void NoChangeCodeLeavesThePhotoAsItWas()
+        {
+            string path = CopyOfPhoto();
+            byte[] before = File.ReadAllBytes(path);
+
+            Form1.RotateFlip(path, "1");
+
+            Assert.Equal(before, File.ReadAllBytes(path));
+            Assert.Equal(new[] { path }, Directory.GetFiles(Path.GetDirectoryName(path)));
+        }
+
+        [Fact]
+        public void MissingPhotoThrows()
+        {
+            string path = Path.Combine(Path.GetDirectoryName(CopyOfPhoto()), "missing.jpg");
+
+            Assert.Throws<FileNotFoundException>(() => Form1.RotateFlip(path, "6"));
+        }
+    }
+}
