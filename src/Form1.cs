@@ -96,8 +96,8 @@ namespace rotateImage
                 case "6": rotte = EncoderValue.TransformRotate90; break;
                 case "7": flip = EncoderValue.TransformFlipHorizontal; rotte = EncoderValue.TransformRotate270; break;
                 // A 270 degree clockwise turn is a 90 degree turn to the left.
-                case "left90": rotte = EncoderValue.TransformRotate270; break;
-                // Any other code, including "1" and "8", returns before the file is opened, so the
+                case "8": case "left90": rotte = EncoderValue.TransformRotate270; break;
+                // Any other code, including "1", returns before the file is opened, so the
                 // file is left untouched.
                 default: return;
             }

@@ -17,13 +17,15 @@ namespace rotateImage.Tests
             return path;
         }
 
-        [Fact]
-        public void TurnCodeRewritesThePhotoInPlace()
+        [Theory]
+        [InlineData("6")]
+        [InlineData("8")]
+        public void TurnCodeRewritesThePhotoInPlace(string code)
         {
             string path = CopyOfPhoto();
             byte[] before = File.ReadAllBytes(path);
 
-            Form1.RotateFlip(path, "6");
+            Form1.RotateFlip(path, code);
 
             Assert.NotEqual(before, File.ReadAllBytes(path));
             using (Image img = Image.FromFile(path))
