@@ -145,6 +145,12 @@ namespace rotateImage
             //所以实施分开转换
             if (flip != null)
             {
+                // After a turn, the mirror goes on the turned temp file, read into memory so it can be overwritten.
+                if (rotte != null)
+                {
+                    img.Dispose();
+                    img = Image.FromStream(new MemoryStream(File.ReadAllBytes(tempFileName)));
+                }
                 EncoderParameter ept = new EncoderParameter(enc, (long)flip.Value);
                 ep.Param[0] = ept;
                 img.Save(tempFileName, codecInfo, ep);

@@ -33,6 +33,18 @@ namespace rotateImage.Tests
             Assert.False(File.Exists(Path.ChangeExtension(path, ".tmp.jpg")));
         }
 
+        // Code 5 turns as well as mirrors, so its result is not the mirror alone (code 2).
+        [Fact]
+        public void TurnAndMirrorCodeKeepsTheTurn()
+        {
+            string mirrored = CopyOfPhoto(), path = CopyOfPhoto();
+            Form1.RotateFlip(mirrored, "2");
+
+            Form1.RotateFlip(path, "5");
+
+            Assert.NotEqual(File.ReadAllBytes(mirrored), File.ReadAllBytes(path));
+        }
+
         [Fact]
         public void NoChangeCodeLeavesThePhotoAsItWas()
         {
