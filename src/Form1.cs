@@ -113,7 +113,7 @@ namespace rotateImage
                 if (i.MimeType == "image/jpeg") codecInfo = i;
 
             //生成临时文件名。
-            string tempFileName = fileName.Insert(fileName.LastIndexOf("."), ".tmp");
+            string tempFileName = Path.ChangeExtension(fileName, ".tmp" + Path.GetExtension(fileName));
 
             //打开原图
             Image img = Image.FromFile(fileName);
@@ -132,34 +132,38 @@ namespace rotateImage
             {
             }
 
-            //旋转图片
-            if (rotte != null)
+            try
             {
-                EncoderParameter ept = new EncoderParameter(enc, (long)rotte.Value);
-                ep.Param[0] = ept;
-                img.Save(tempFileName, codecInfo, ep);
-            }
-               
-
-            //但因GDI+有个BUG，一次只能转一个方向。
-            //所以实施分开转换
-            if (flip != null)
-            {
-                // After a turn, the mirror goes on the turned temp file, read into memory so it can be overwritten.
+                //旋转图片
                 if (rotte != null)
                 {
-                    img.Dispose();
-                    img = Image.FromStream(new MemoryStream(File.ReadAllBytes(tempFileName)));
+                    EncoderParameter ept = new EncoderParameter(enc, (long)rotte.Value);
+                    ep.Param[0] = ept;
+                    img.Save(tempFileName, codecInfo, ep);
                 }
-                EncoderParameter ept = new EncoderParameter(enc, (long)flip.Value);
-                ep.Param[0] = ept;
-                img.Save(tempFileName, codecInfo, ep);
+               
+
+                //但因GDI+有个BUG，一次只能转一个方向。
+                //所以实施分开转换
+                if (flip != null)
+                {
+                    // After a turn, the mirror goes on the turned temp file, read into memory so it can be overwritten.
+                    if (rotte != null)
+                    {
+                        img.Dispose();
+                        img = Image.FromStream(new MemoryStream(File.ReadAllBytes(tempFileName)));
+                    }
+                    EncoderParameter ept = new EncoderParameter(enc, (long)flip.Value);
+                    ep.Param[0] = ept;
+                    img.Save(tempFileName, codecInfo, ep);
+                }
             }
-
-
-            // The image must be disposed here, because Image.FromFile keeps the original file
-            // locked until then and the copy below would fail.
-            img.Dispose();
+            finally
+            {
+                // The image must be disposed here, also when a save throws, because Image.FromFile
+                // keeps the original file locked until then and the copy below would fail.
+                img.Dispose();
+            }
             img = null;
 
             //判断临时文件是否存在
