@@ -85,18 +85,18 @@ namespace rotateImage
         /// <param name="rotate">旋转代码</param>
         public static void RotateFlip(string fileName, string rotate)
         {
-            EncoderValue? rotte = null;
+            EncoderValue? rotation = null;
             EncoderValue? flip = null;
             switch (rotate)
             {
                 case "2": flip = EncoderValue.TransformFlipHorizontal; break;
-                case "3": rotte = EncoderValue.TransformRotate180; break;
+                case "3": rotation = EncoderValue.TransformRotate180; break;
                 case "4": flip = EncoderValue.TransformFlipVertical; break;
-                case "5": flip = EncoderValue.TransformFlipHorizontal; rotte = EncoderValue.TransformRotate90; break;
-                case "6": rotte = EncoderValue.TransformRotate90; break;
-                case "7": flip = EncoderValue.TransformFlipHorizontal; rotte = EncoderValue.TransformRotate270; break;
+                case "5": flip = EncoderValue.TransformFlipHorizontal; rotation = EncoderValue.TransformRotate90; break;
+                case "6": rotation = EncoderValue.TransformRotate90; break;
+                case "7": flip = EncoderValue.TransformFlipHorizontal; rotation = EncoderValue.TransformRotate270; break;
                 // A 270 degree clockwise turn is a 90 degree turn to the left.
-                case "8": case "left90": rotte = EncoderValue.TransformRotate270; break;
+                case "8": case "left90": rotation = EncoderValue.TransformRotate270; break;
                 // Any other code, including "1", returns before the file is opened, so the
                 // file is left untouched.
                 default: return;
@@ -135,9 +135,9 @@ namespace rotateImage
             try
             {
                 //旋转图片
-                if (rotte != null)
+                if (rotation != null)
                 {
-                    EncoderParameter ept = new EncoderParameter(enc, (long)rotte.Value);
+                    EncoderParameter ept = new EncoderParameter(enc, (long)rotation.Value);
                     ep.Param[0] = ept;
                     img.Save(tempFileName, codecInfo, ep);
                 }
@@ -148,7 +148,7 @@ namespace rotateImage
                 if (flip != null)
                 {
                     // After a turn, the mirror goes on the turned temp file, read into memory so it can be overwritten.
-                    if (rotte != null)
+                    if (rotation != null)
                     {
                         img.Dispose();
                         img = Image.FromStream(new MemoryStream(File.ReadAllBytes(tempFileName)));
