@@ -137,8 +137,7 @@ namespace rotateImage
                 //旋转图片
                 if (rotation != null)
                 {
-                    EncoderParameter ept = new EncoderParameter(enc, (long)rotation.Value);
-                    ep.Param[0] = ept;
+                    ep.Param[0] = new EncoderParameter(enc, (long)rotation.Value);
                     img.Save(tempFileName, codecInfo, ep);
                 }
                
@@ -153,8 +152,7 @@ namespace rotateImage
                         img.Dispose();
                         img = Image.FromStream(new MemoryStream(File.ReadAllBytes(tempFileName)));
                     }
-                    EncoderParameter ept = new EncoderParameter(enc, (long)flip.Value);
-                    ep.Param[0] = ept;
+                    ep.Param[0] = new EncoderParameter(enc, (long)flip.Value);
                     img.Save(tempFileName, codecInfo, ep);
                 }
             }
